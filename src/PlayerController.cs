@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UIElements;
 
 /// <summary>
 /// Moves the player, snaps it onto interaction spots and restores it when the action ends.

@@ -240,13 +240,3 @@ public class PlayerStateController : MonoBehaviour
         return currentState == PlayerState.Normal;
     }
 }
-
-public enum PlayerState{
-        Normal,
-        Hiding,
-        Eating,
-        Showering,
-        Sleeping,
-        Pooping,
-        Incapitated
-}
