@@ -318,8 +318,8 @@ public class FlatOwner : MonoBehaviour
         currentActionPriority = FlatOwnerActionType.StayingStillBeforeAction;
 
         currentTarget = position;
-        // The path is requested now, during the pause, and requested again when the pause ends.
-        navigation.setDestination(currentTarget);
+        // The owner holds where it stands during the pause; the path is requested when the pause ends.
+        navigation.setDestination(transform.position);
         currentActionTime = timeActionTakesWhenThere;
         currentArrivalAnimatorTrigger = animatorTriggerOnArrival;
 
@@ -353,7 +353,6 @@ public class FlatOwner : MonoBehaviour
 
         if (transformToGoToOnAction != null)
         {
-            currentTarget = transformToGoToOnAction.position;
             navigation.setDestination(transformToGoToOnAction.position);
             transform.position = transformToGoToOnAction.position;
             transform.rotation = transformToGoToOnAction.rotation;

@@ -38,6 +38,8 @@ public class GameManager : MonoBehaviour
     {
         timeSinceGameStart = 0; 
         gameIsRunning = true;
+        // A restart from the pause menu comes in with time still stopped.
+        Time.timeScale = 1f;
     }
 
     void Update()
