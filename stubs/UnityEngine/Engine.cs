@@ -175,7 +175,7 @@ namespace UnityEngine
         }
     }
 
-    public enum KeyCode { Space, Escape }
+    public enum KeyCode { Escape }
 
     /// <summary>Keys by Unity's names, as the start holds them frame by frame.</summary>
     public static class Input
