@@ -65,8 +65,9 @@ public class FlatOwner : MonoBehaviour
     {
         CheckForPlayerSight();
 
-        // Sight is checked before any other behaviour, so being seen overrides smell and noise.
-        if (seenPlayers.Count > 0)
+        // Sight is checked before any other behaviour, so being seen overrides smell and noise, but
+        // not the game-over state.
+        if (seenPlayers.Count > 0 && currentActionPriority != FlatOwnerActionType.GameOver)
         {
             Action(FlatOwnerActionType.GameOver, null, players[seenPlayers[0]].transform.position, 3f);
             // GameOver ignores repeat calls once the game has stopped, so calling it every frame
@@ -266,7 +267,7 @@ public class FlatOwner : MonoBehaviour
             {
                 if (players[i].smell > biggestSmellDiffrence)
                 {
-                    biggestSmellDiffrence = radius;
+                    biggestSmellDiffrence = players[i].smell;
                     playerWithBiggestSmellDifference = i;
                 }
             }
@@ -293,6 +294,7 @@ public class FlatOwner : MonoBehaviour
     {
         // Freezes the owner where it stands so no later arrival logic moves it.
         currentTarget = transform.position;
+        navigation.setDestination(currentTarget);
         currentActionPriority = FlatOwnerActionType.GameOver;
 
         animator.SetBool("FinishedAction", false);

@@ -206,6 +206,12 @@ public class JobTests
         Assert.Equal(-1, GameManager.gameOverScreen);
         Assert.Equal("Death", Owner.animator.lastTrigger);
         Assert.Equal("victory", GameManager.instance.GetComponent<AudioSource>().playing.name);
+        var dead = Owner.transform.position;
+        Body.position = dead + Owner.transform.forward + new Vector3(0, 0.86f, 0);
+        Type("wait 0.02");
+        Body.position = Spawn;
+        Type("wait 2");
+        Assert.Equal(dead, Owner.transform.position);
         Until(() => Engine.sceneName == "WinningScene", 6.1f);
         Type("x", "wait 0.04");
         Assert.Equal("Pathfinding", Engine.sceneName);
