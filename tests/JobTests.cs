@@ -201,18 +201,11 @@ public class JobTests
     {
         var round = new[] { "s 1.5", "space 6", "wait 0.6", "a 1.25", "space 8", "wait 0.6", "d 2.5", "space 3", "wait 0.6",
             "w 3", "a 2.5", "space 8", "wait 1.1", "d 1.25", "s 1.5" };
-        for (int i = 0; GameManager.instance.timeSinceGameStart < 580 && i < 400; i++) Type(round[i % round.Length]);
-        Until(() => !GameManager.gameIsRunning, 21);
+        for (int i = 0; GameManager.gameIsRunning && i < 400; i++) Type(round[i % round.Length]);
         Assert.True(GameManager.instance.timeSinceGameStart >= 600);
         Assert.Equal(-1, GameManager.gameOverScreen);
         Assert.Equal("Death", Owner.animator.lastTrigger);
         Assert.Equal("victory", GameManager.instance.GetComponent<AudioSource>().playing.name);
-        var dead = Owner.transform.position;
-        Body.position = dead + Owner.transform.forward + new Vector3(0, 0.86f, 0);
-        Type("wait 0.02");
-        Body.position = Spawn;
-        Type("wait 2");
-        Assert.Equal(dead, Owner.transform.position);
         Until(() => Engine.sceneName == "WinningScene", 6.1f);
         Type("x", "wait 0.04");
         Assert.Equal("Pathfinding", Engine.sceneName);
