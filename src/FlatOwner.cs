@@ -255,8 +255,8 @@ public class FlatOwner : MonoBehaviour
 
     private void CheckForPlayerSmell()
     {
-        float biggestSmellDiffrence = 0f;
-        int playerWithBiggestSmellDifference = -1;
+        float biggestSmell = 0f;
+        int playerWithBiggestSmell = -1;
 
         for (int i = 0; i < players.Length; i++)
         {
@@ -265,21 +265,21 @@ public class FlatOwner : MonoBehaviour
             float radius = players[i].getSmellRadius();
             if (Vector3.Distance(playerPosition, transform.position) < radius)
             {
-                if (players[i].smell > biggestSmellDiffrence)
+                if (players[i].smell > biggestSmell)
                 {
-                    biggestSmellDiffrence = players[i].smell;
-                    playerWithBiggestSmellDifference = i;
+                    biggestSmell = players[i].smell;
+                    playerWithBiggestSmell = i;
                 }
             }
         }
 
-        if (playerWithBiggestSmellDifference > -1)
+        if (playerWithBiggestSmell > -1)
         {
             Debug.Log("Smelled a player!");
             animator.SetBool("FinishedAction", true);
             // A zero action time means the owner leaves right after arriving at the spot where it
             // smelled the player.
-            Action(FlatOwnerActionType.FollowingStinkyPlayer, smellSprite, players[playerWithBiggestSmellDifference].transform.position, 0f);
+            Action(FlatOwnerActionType.FollowingStinkyPlayer, smellSprite, players[playerWithBiggestSmell].transform.position, 0f);
         }
     }
 
