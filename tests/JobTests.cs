@@ -44,7 +44,7 @@ public class JobTests
     static float Flat(Vector3 a, Vector3 b) => Vector3.Distance(new Vector3(a.x, 0, a.z), new Vector3(b.x, 0, b.z));
 
     [Fact]
-    public void J1_scenes_lead_from_the_start_through_game_over_back_into_a_new_game()
+    public void Scenes_lead_from_the_start_through_game_over_back_into_a_new_game()
     {
         Assert.Equal("Pathfinding", Engine.sceneName);
         Type("wait 101", "wait 5");
@@ -58,7 +58,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J2_held_keys_move_the_player_at_its_speed_and_turn_it_toward_the_way()
+    public void Held_keys_move_the_player_at_its_speed_and_turn_it_toward_the_way()
     {
         Type("d 1");
         Assert.Equal(12, Body.position.x, 1);
@@ -71,7 +71,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J3_holding_space_uses_an_object_and_letting_go_brings_the_player_back()
+    public void Holding_space_uses_an_object_and_letting_go_brings_the_player_back()
     {
         var icon = Find<PlayerController>().iconRenderer;
         Type("s 1.5");
@@ -90,7 +90,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J4_needs_rise_at_their_rates_and_the_shower_washes_the_smell_thirty_times_as_fast()
+    public void Needs_rise_at_their_rates_and_the_shower_washes_the_smell_thirty_times_as_fast()
     {
         var cloud = Needs.stinkCloud;
         Type("wait 10");
@@ -109,7 +109,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J5_meters_are_as_wide_as_the_needs()
+    public void Meters_are_as_wide_as_the_needs()
     {
         var meters = Find<PlayerValueTracker>();
         Assert.Equal(0.01f, meters.eatMeter.localScale.x, 4);
@@ -121,7 +121,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J6_starving_ends_the_game_with_screen_1()
+    public void Starving_ends_the_game_with_screen_1()
     {
         Until(() => !GameManager.gameIsRunning, 101);
         Assert.Equal(1, GameManager.gameOverScreen);
@@ -133,7 +133,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J7_the_owner_pauses_then_does_a_chore_on_its_spot_and_picks_another()
+    public void The_owner_pauses_then_does_a_chore_on_its_spot_and_picks_another()
     {
         var start = Owner.transform.position;
         Type("wait 0.9");
@@ -154,7 +154,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J8_a_player_in_the_owners_sight_ends_the_game_with_screen_0()
+    public void A_player_in_the_owners_sight_ends_the_game_with_screen_0()
     {
         Body.position = Owner.transform.position + new Vector3(3, 0.86f, 5);
         Type("wait 0.02");
@@ -165,7 +165,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J9_a_smelly_player_near_the_owner_draws_it_to_where_the_player_was()
+    public void A_smelly_player_near_the_owner_draws_it_to_where_the_player_was()
     {
         Type("wait 1.1");
         Needs.smell = 100;
@@ -181,7 +181,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J10_the_radio_sends_the_owner_to_the_noise_and_frees_the_player()
+    public void The_radio_sends_the_owner_to_the_noise_and_frees_the_player()
     {
         Type("w 1.5", "d 1.25", "space 1.5");
         var radio = Named("Radio");
@@ -197,7 +197,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J11_lasting_600_seconds_kills_the_owner_and_wins()
+    public void Lasting_600_seconds_kills_the_owner_and_wins()
     {
         var round = new[] { "s 1.5", "space 6", "wait 0.6", "a 1.25", "space 8", "wait 0.6", "d 2.5", "space 3", "wait 0.6",
             "w 3", "a 2.5", "space 8", "wait 1.1", "d 1.25", "s 1.5" };
@@ -212,7 +212,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J12_escape_pauses_the_game_and_the_menu_restarts_or_quits_it()
+    public void Escape_pauses_the_game_and_the_menu_restarts_or_quits_it()
     {
         Type("wait 1", "escape");
         Assert.NotNull(Find<pauseMenu>());
@@ -237,7 +237,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J13_doors_open_while_the_player_is_near()
+    public void Doors_open_while_the_player_is_near()
     {
         Type("w 1.5");
         Assert.Equal(true, Named("ClosetDoorLeft").GetComponent<Animator>().values["_isNear"]);
@@ -251,7 +251,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J14_icons_face_the_camera()
+    public void Icons_face_the_camera()
     {
         Type("d 1");
         var pole = Named("Camera").position;
